@@ -62,7 +62,7 @@ namespace API5net
         {
             try
             {
-                string Api = HttpContext.Current.Request.Headers["X_API_KEY"];
+                string Api = WebOperationContext.Current.IncomingRequest.Headers["X_API_KEY"];
                 log.Debug("APIKey " + (string.IsNullOrEmpty(Api) ? "missing" : "present"));
                 if (!string.IsNullOrEmpty(Api))
                 {
@@ -84,7 +84,7 @@ namespace API5net
         {
             try
             {
-                string Api = HttpContext.Current.Request.Headers["Authorization"];
+                string Api = WebOperationContext.Current.IncomingRequest.Headers["Authorization"];
                 if (!string.IsNullOrEmpty(Api))
                 {
                     if (Api.IndexOf("Bearer") >= 0 || Api.IndexOf("Baerer") >= 0)
@@ -143,7 +143,7 @@ namespace API5net
         {
             try
             {
-                string Api = HttpContext.Current.Request.Headers["Authorization"];
+                string Api = WebOperationContext.Current.IncomingRequest.Headers["Authorization"];
                 if (!string.IsNullOrEmpty(Api))
                 {
                     if (Api.IndexOf("Bearer") >= 0 || Api.IndexOf("Baerer") >= 0)
@@ -2013,7 +2013,7 @@ namespace API5net
 
         public string newordercons(NewOrderCons nod)
         {
-            var remote_address = $"HostAddress: {HttpContext.Current.Request.UserHostAddress} HostName: {HttpContext.Current.Request.UserHostName}";
+            var remote_address = $"HostAddress: {((RemoteEndpointMessageProperty)OperationContext.Current.IncomingMessageProperties[RemoteEndpointMessageProperty.Name]).Address}";
             log.Debug("newordercons called by" + remote_address);
             log.Debug("newordercons params : " + JsonConvert.SerializeObject(nod).Replace("\r\n", " "));
             if (!GetAPIKey())

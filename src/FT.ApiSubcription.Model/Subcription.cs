@@ -1,0 +1,11 @@
+using System;
+
+namespace FT.ApiSubcription.Model
+{
+    public class Subcription
+    {
+        public string name { get; set; }
+        public DateTime startDate { get; set; }
+        public DateTime? endDate { get; set; }
+    }
+}
