@@ -25,8 +25,6 @@ namespace WcfDataLayer
         const string EmployeeSelect = @"select e.id::text as id, e.firstname, e.lastname, s.shop_id as shopId, s.name as shopName, e.card
             from b2b_employee e join b2b_customer b on b.id = e.b2b_customer_id left join shop s on s.shop_code = b.shop_code ";
 
-        const string OrderSelect = "select * from orders ";
-
         public void SetConnectionString(string connectionString)
         {
             this.connectionString = connectionString;
@@ -148,7 +146,7 @@ namespace WcfDataLayer
 
         List<Orders> Orders(string where, object param)
         {
-            var orders = Query<Orders>(OrderSelect + where + " order by ord_id", param);
+            var orders = Query<Orders>("select * from orders " + where + " order by ord_id", param);
             var ids = orders.Select(o => o.ord_ID).ToArray();
             var details = Query<OrdersDetails>("select * from orders_details where ord_id = any(@ids) order by odt_id", new { ids });
             var covers = Query<Orders_Covers>("select * from orders_covers where ord_id = any(@ids) order by oco_id", new { ids });
@@ -160,9 +158,17 @@ namespace WcfDataLayer
             return orders;
         }
 
+        // null when the query cannot run
         public List<Orders> GetOrdersStatus1ByShop(int shopId)
         {
-            return Orders("where shop_id = @shopId and ord_status = 1", new { shopId });
+            try
+            {
+                return Orders("where shop_id = @shopId and ord_status = 1", new { shopId });
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         public List<Orders_Covers> GetOrderCoversByOrderID(int orderId)

@@ -37,7 +37,7 @@ namespace API5net.Tests
                 stub = Start("python3", Path.Combine(root, "stubs/digifactory.py") + " 8089", root);
             service = Start("mono", Path.Combine(bin, "API5net.exe") + " " + BaseAddress, bin);
             Token = Jwt("141", "1307");
-            for (int i = 0; i < 60 && !Listening(8090); i++)
+            for (int i = 0; i < 60 && !(Listening(8090) && Listening(8089)); i++)
                 Thread.Sleep(500);
         }
 
