@@ -70,8 +70,11 @@ namespace WcfDataLayer
         List<customerprofil> Customers(string where, object param)
         {
             var customers = Query<customerprofil>(CustomerSelect + where + " order by c.updatebasedate desc", param);
+            var ids = customers.Select(c => c.id).Distinct().ToArray();
+            var subcriptions = Query<Subcription>(@"select idcliente, name, start_date as startDate, end_date as endDate
+                from subscription where idcliente = any(@ids) order by start_date", new { ids }).ToLookup(s => s.idcliente);
             foreach (var c in customers)
-                c.subcriptions = Query<Subcription>("select name, start_date as startDate, end_date as endDate from subscription where idcliente = @id order by start_date", new { c.id });
+                c.subcriptions = subcriptions[c.id].ToList();
             return customers;
         }
 
