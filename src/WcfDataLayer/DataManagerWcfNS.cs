@@ -124,7 +124,7 @@ namespace WcfDataLayer
         public void ConsumeVoucher(long voucherKey, int shopCode, int ticketNumber, int ticketSerie, DateTime date)
         {
             Execute(@"update bons_privilege set used_date = @date, shop_code = @shopCode, ticket_number = @ticketNumber,
-                ticket_serie = @ticketSerie where bpr_key = @voucherKey", new { voucherKey, shopCode, ticketNumber, ticketSerie, date });
+                ticket_serie = @ticketSerie where bpr_key = @voucherKey and used_date is null", new { voucherKey, shopCode, ticketNumber, ticketSerie, date });
         }
 
         public int? GetClientRFM(int clientCode, int shopCode)

@@ -24,6 +24,16 @@ namespace API5net.Tests
             var response = api.Send(HttpMethod.Get, "healthcheck", null, apiKey: null);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Contains("\"succes\":true", response.Content.ReadAsStringAsync().Result);
+
+            api.Scalar<object>("update shop set code_externe = 'XX1307' where code_externe = 'FR1307'");
+            try
+            {
+                Assert.Equal(HttpStatusCode.InternalServerError, api.Send(HttpMethod.Get, "healthcheck", null, apiKey: null).StatusCode);
+            }
+            finally
+            {
+                api.Scalar<object>("update shop set code_externe = 'FR1307' where code_externe = 'XX1307'");
+            }
         }
 
         [Fact]
@@ -49,7 +59,9 @@ namespace API5net.Tests
         [Fact]
         public void CallerChecks()
         {
-            Assert.Equal(900, (int)api.Get("10/pricelist", apiKey: null)["errorCode"]);
+            var noKey = api.Get("10/pricelist", apiKey: null);
+            Assert.Equal(900, (int)noKey["errorCode"]);
+            Assert.Null(noKey["pricelist"]);
             Assert.Equal(901, (int)api.Get("10/pricelist", ExpiredToken())["errorCode"]);
             foreach (var shop in new[] { "999", "150", "151" }) // unknown, closed, inactive
                 Assert.Equal(901, (int)api.Get("10/pricelist", ServiceFixture.Jwt(shop, "1400"))["errorCode"]);

@@ -1,4 +1,7 @@
+using _5NetUtil;
+using API5net.Properties;
 using Api5Net.ApiCalls;
+using WcfDataLayer;
 using WcfDataLayer.Model;
 using Xunit;
 
@@ -24,6 +27,11 @@ namespace API5net.Tests
             res = api.Get("NOPE/1/tagbycode");
             Assert.False((bool)res["succes"]);
             Assert.Equal(902, (int)res["errorCode"]);
+
+            Settings.Default["URLApi5asecServices"] = "http://localhost:8089";
+            var dc = new DataManagerWcfNS();
+            dc.SetConnectionString(ServiceFixture.CountryDatabase);
+            Assert.Equal("2404", new APIFactory().SearchTagByCodeIn5asecService(null, "DF0001", "1", new NTLog("tests"), dc).article_id);
         }
 
         [Fact]

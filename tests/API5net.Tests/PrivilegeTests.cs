@@ -25,10 +25,14 @@ namespace API5net.Tests
         [Fact]
         public void VoucherLife()
         {
+            api.Get("712345601/1307/54/1/3160/addvouchers", apiKey: null);
+            Assert.Equal(0L, api.Scalar<long>("select count(*) from bons_privilege where ticket_number = 54"));
             api.Get("712345601/1307/55/1/3160/addvouchers");
             Assert.Equal(2L, api.Scalar<long>("select count(*) from bons_privilege where card = '712345601' and ticket_number = 55 and idcliente = '3160'"));
 
             api.Get("1001/1307/56/1/comsumevoucher");
+            api.Get("1001/1307/57/2/comsumevoucher");
+            Assert.Equal(56, api.Scalar<int>("select ticket_number from bons_privilege where bpr_key = 1001"));
             var vouchers = api.Get("712345601/1307/getvouchers")["vouchers"];
             Assert.NotEqual(JTokenType.Null, vouchers[0]["UsedDate"].Type);
             Assert.Equal(JTokenType.Null, vouchers[1]["UsedDate"].Type);
@@ -50,6 +54,7 @@ namespace API5net.Tests
         [Fact]
         public void TrialCardNumbersAreHandedOutOnce()
         {
+            Assert.Equal(900, (int)api.Get("1307/gettrialcardnumber", apiKey: null)["errorCode"]);
             Assert.Equal("T1307000001", (string)api.Get("1307/gettrialcardnumber")["trialcardnumber"]);
             Assert.Equal("T1307000002", (string)api.Get("1307/gettrialcardnumber")["trialcardnumber"]);
             Assert.Equal(JTokenType.Null, api.Get("1307/gettrialcardnumber")["trialcardnumber"].Type);

@@ -16,7 +16,7 @@ namespace API5net.Tests
     {
         public const string ApiKey = "api5net-test-key";
         const string BaseAddress = "http://localhost:8090/";
-        const string CountryDatabase = "Host=localhost;Database=api5net_ft;Username=FT_WS;Password=ft_ws_password";
+        public const string CountryDatabase = "Host=localhost;Database=api5net_ft;Username=FT_WS;Password=ft_ws_password";
 
         readonly Process service;
         readonly Process stub;

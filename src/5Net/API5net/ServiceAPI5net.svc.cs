@@ -272,7 +272,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     //recupertion du connString
                     string DBConnectionString = ManageCountry(CountryShop);
@@ -314,7 +314,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     //recupertion du connString
                     string DBConnectionString = ManageCountry(CountryShop);
@@ -373,7 +373,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     //recupertion du connString
                     string DBConnectionString = ManageCountry(CountryShop);
@@ -415,7 +415,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     //recupertion du connString
                     string DBConnectionString = ManageCountry(CountryShop);
@@ -461,7 +461,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     //recupertion du connString
                     string DBConnectionString = ManageCountry(CountryShop);
@@ -501,7 +501,13 @@ namespace API5net
             var res = new response();
             try
             {
-                if (IsValidateUser())
+                if (!GetAPIKey())
+                {
+                    res.succes = false;
+                    res.messageToDisplay = "API KEY not found";
+                    res.errorCode = (int)ApiErrorCode.K900_No_token_found;
+                }
+                else if (IsValidateUser())
                 {
                     //recupertion du connString
                     string DBConnectionString = ManageCountry(CountryShop);
@@ -617,7 +623,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("phone number : " + phonenumber);
                     //recupertion du connString
@@ -691,7 +697,7 @@ namespace API5net
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                     log.Debug("customer; " + customer);
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("customer " + customer);
                     //recupertion du connString
@@ -845,7 +851,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("customer " + customer);
                     //recupertion du connString
@@ -910,7 +916,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("id " + id);
                     //recupertion du connString
@@ -982,7 +988,7 @@ namespace API5net
             {
                 if (ex.StatusCode != System.Net.HttpStatusCode.OK)
                 {
-                    return new response { succes = true };
+                    throw;
                 }
                 else
                 {
@@ -1006,7 +1012,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("shopid " + Idshop);
                     //recupertion du connString
@@ -1074,7 +1080,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug($"shopid: {Idshop}, housse {housse} ");
 
@@ -1624,7 +1630,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("customer " + customer);
                     //recupertion du connString
@@ -1720,7 +1726,7 @@ namespace API5net
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
 
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("orderid " + orderid);
                     log.Debug("Appel API belravo services ");
@@ -1807,7 +1813,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("tag " + tag);
                     //recupertion du connString
@@ -1915,7 +1921,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     //recupertion du connString
                     string DBConnectionString = ManageCountry(CountryShop);
@@ -2075,7 +2081,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("id " + id);
                     log.Debug("state " + state);
@@ -2131,7 +2137,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("id " + id);
                     log.Debug("serie " + serie);
@@ -2189,7 +2195,7 @@ namespace API5net
                     res.messageToDisplay = "API KEY not found";
                     res.errorCode = (int)ApiErrorCode.K900_No_token_found;
                 }
-                if (IsValidateUser())
+                else if (IsValidateUser())
                 {
                     log.Debug("idcliente: " + idcliente);
                     //recupertion du connString

@@ -78,10 +78,11 @@ namespace API5net {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 DigiFactoryTagByCodeWC dg = new DigiFactoryTagByCodeWC();
                 res = dg.GetTagByCode(int.Parse(orderid), tagCode);
+                tag = res.Tag;
                 TimeSpan timeTaken = DateTime.Now - now;
                 log.Debug("Get response from central in: " + timeTaken.TotalMinutes.ToString("0") + "m " + timeTaken.TotalSeconds.ToString("0.00") + "sec");
 
-                if (string.IsNullOrEmpty(tag.article_id) == false)
+                if (string.IsNullOrEmpty(tag?.article_id) == false)
                 {
                     int id_article_5net = dc.GetArticle5netIDById5asecServices(int.Parse(tag.article_id));
                     if (id_article_5net > 0)
