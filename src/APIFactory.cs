@@ -72,7 +72,7 @@ namespace API5net {
             TagByCodeRes res = null;
             try
             {
-                log.Debug("Prepare the search of " + tagCode + "  in belravoService tags");
+                log.Debug("Prepare the search of " + tagCode + "  in 5asecService tags");
                 DateTime now = DateTime.Now;
                 WebClientWithTimeout wc = new WebClientWithTimeout();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -129,7 +129,7 @@ namespace API5net {
             Tags tag = null;
             log.TraceMethod();
             try {
-                log.Debug("Prepare the search of "+ cardBarCode+ "  in belravoService tags");
+                log.Debug("Prepare the search of "+ cardBarCode+ "  in 5asecService tags");
                 DateTime now = DateTime.Now;
                 WebClientWithTimeout wc = new WebClientWithTimeout();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -191,7 +191,7 @@ namespace API5net {
             log.TraceMethod();
             try
             {
-                log.Debug("Prepare the search of  " + idarticle +" "+ idservice + " in belravoService service-provider");
+                log.Debug("Prepare the search of  " + idarticle +" "+ idservice + " in 5asecService service-provider");
                 DateTime now = DateTime.Now;
                 WebClientWithTimeout wc = new WebClientWithTimeout();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;

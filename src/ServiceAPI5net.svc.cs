@@ -1729,7 +1729,7 @@ namespace API5net
                 else if (IsValidateUser())
                 {
                     log.Debug("orderid " + orderid);
-                    log.Debug("Appel API belravo services ");
+                    log.Debug("Appel API 5asec services ");
 
                     var isOldApi = Environment.MachineName == "DEV-WORKSTATION" && tag == "1234567";
                     if (isOldApi)
@@ -1850,7 +1850,7 @@ namespace API5net
                         else
                         {
                             log.Debug("orderid " + orderid);
-                            log.Debug("Appel API belravo services ");
+                            log.Debug("Appel API 5asec services ");
                             APIFactory apif = new API5net.APIFactory();
                             Tags t = apif.SearchTagIn5asecService(Settings.Default.URLApi5asecServices, tag, orderid, log, C_DataManagerCentral);
                             if (t != null)
@@ -1997,7 +1997,7 @@ namespace API5net
 
         List<productiontype> OldApiCALL(string idarticle, string idservice)
         {
-            log.Debug("Appel API belravo services ");
+            log.Debug("Appel API 5asec services ");
             List<productiontype> orderproductiontype = null;
             APIFactory apif = new API5net.APIFactory();
             ServiceProvider sp = apif.SearchServiceProviderIn5asecService(Settings.Default.URLApi5asecServices, idarticle, idservice, log, C_DataManagerCentral);
