@@ -65,8 +65,6 @@ namespace API5net {
     public class APIFactory {
         public Tags SearchTagByCodeIn5asecService(string url, string tagCode, string orderid, NTLog log, DataManagerWcfNS dc)
         {
-            string uri = url + "/v1/factory/orders/tag-by-code" ;
-
             Tags tag = null;
                         log.TraceMethod();
             TagByCodeRes res = null;
@@ -74,7 +72,6 @@ namespace API5net {
             {
                 log.Debug("Prepare the search of " + tagCode + "  in 5asecService tags");
                 DateTime now = DateTime.Now;
-                WebClientWithTimeout wc = new WebClientWithTimeout();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 DigiFactoryTagByCodeWC dg = new DigiFactoryTagByCodeWC();
                 res = dg.GetTagByCode(int.Parse(orderid), tagCode);

@@ -62,11 +62,11 @@ namespace API5net
         {
             try
             {
-                string Api = WebOperationContext.Current.IncomingRequest.Headers["X_API_KEY"];
-                log.Debug("APIKey " + (string.IsNullOrEmpty(Api) ? "missing" : "present"));
-                if (!string.IsNullOrEmpty(Api))
+                string apiKey = WebOperationContext.Current.IncomingRequest.Headers["X_API_KEY"];
+                log.Debug("APIKey " + (string.IsNullOrEmpty(apiKey) ? "missing" : "present"));
+                if (!string.IsNullOrEmpty(apiKey))
                 {
-                    if (Api.Trim() == Settings.Default.APIKey)
+                    if (apiKey.Trim() == Settings.Default.APIKey)
                         return true;
                     else
                         return false;
@@ -84,16 +84,16 @@ namespace API5net
         {
             try
             {
-                string Api = WebOperationContext.Current.IncomingRequest.Headers["Authorization"];
-                if (!string.IsNullOrEmpty(Api))
+                string token = WebOperationContext.Current.IncomingRequest.Headers["Authorization"];
+                if (!string.IsNullOrEmpty(token))
                 {
-                    if (Api.IndexOf("Bearer") >= 0 || Api.IndexOf("Baerer") >= 0)
-                        Api = Api.Substring(7, Api.Length - 7);
+                    if (token.IndexOf("Bearer") >= 0 || token.IndexOf("Baerer") >= 0)
+                        token = token.Substring(7, token.Length - 7);
                     log.Debug("token received");
 
                     var key = Base64UrlDecode("JWT_SIGNING_KEY_PLACEHOLDER");
 
-                    string sJson = Jose.JWT.Decode(Api, key, JwsAlgorithm.HS256);
+                    string sJson = Jose.JWT.Decode(token, key, JwsAlgorithm.HS256);
                     log.Debug("decode token " + sJson);
                     TokenObjectUser objToken = JsonConvert.DeserializeObject<TokenObjectUser>(sJson);
                     DateTime dtTokenexp = UnixTimeStampToDateTime(int.Parse(objToken.exp));
@@ -143,16 +143,16 @@ namespace API5net
         {
             try
             {
-                string Api = WebOperationContext.Current.IncomingRequest.Headers["Authorization"];
-                if (!string.IsNullOrEmpty(Api))
+                string token = WebOperationContext.Current.IncomingRequest.Headers["Authorization"];
+                if (!string.IsNullOrEmpty(token))
                 {
-                    if (Api.IndexOf("Bearer") >= 0 || Api.IndexOf("Baerer") >= 0)
-                        Api = Api.Substring(7, Api.Length - 7);
+                    if (token.IndexOf("Bearer") >= 0 || token.IndexOf("Baerer") >= 0)
+                        token = token.Substring(7, token.Length - 7);
                     log.Debug("token received");
 
                     var key = Base64UrlDecode("JWT_SIGNING_KEY_PLACEHOLDER");
 
-                    string sJson = Jose.JWT.Decode(Api, key, JwsAlgorithm.HS256);
+                    string sJson = Jose.JWT.Decode(token, key, JwsAlgorithm.HS256);
                     log.Debug("token decoded" + sJson);
                     TokenObjectUser objToken = JsonConvert.DeserializeObject<TokenObjectUser>(sJson);
                     DateTime dtTokenexp = UnixTimeStampToDateTime(int.Parse(objToken.exp));
@@ -422,9 +422,7 @@ namespace API5net
                     C_DataManagerCentral = new WcfDataLayer.DataManagerWcfNS();
                     C_DataManagerCentral.SetConnectionString(DBConnectionString);
 
-                    int? RFM = C_DataManagerCentral.GetClientRFM(Int32.Parse(clientCode), Int32.Parse(shopCode));
-
-                    res.rfm = RFM;
+                    res.rfm = C_DataManagerCentral.GetClientRFM(Int32.Parse(clientCode), Int32.Parse(shopCode));
 
                     return res;
 
@@ -468,9 +466,7 @@ namespace API5net
                     C_DataManagerCentral = new WcfDataLayer.DataManagerWcfNS();
                     C_DataManagerCentral.SetConnectionString(DBConnectionString);
 
-                    int? RFM = C_DataManagerCentral.GetClientRFMFromPrivCard("/" + cardCode);
-
-                    res.rfm = RFM;
+                    res.rfm = C_DataManagerCentral.GetClientRFMFromPrivCard("/" + cardCode);
 
                     return res;
 
@@ -514,9 +510,7 @@ namespace API5net
                     C_DataManagerCentral = new WcfDataLayer.DataManagerWcfNS();
                     C_DataManagerCentral.SetConnectionString(DBConnectionString);
 
-                    string res1 = C_DataManagerCentral.GetTrialCardNumber(Int32.Parse(shopCode));
-
-                    res.trialcardnumber = res1;
+                    res.trialcardnumber = C_DataManagerCentral.GetTrialCardNumber(Int32.Parse(shopCode));
 
                 }
                 else
@@ -571,7 +565,7 @@ namespace API5net
             return (Int32)(dateTime.AddYears(1).Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
         }
 
-        long ToExpUnixTimeTempory(DateTime dateTime)
+        long ToExpUnixTimeTemporary(DateTime dateTime)
         {
             return (Int32)(dateTime.AddMinutes(5).Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
         }
@@ -599,7 +593,7 @@ namespace API5net
                     { "user", user },
                     { "pass", PinCode },
                     { "pays", pays },
-                    { "exp", ToExpUnixTimeTempory(now).ToString() },
+                    { "exp", ToExpUnixTimeTemporary(now).ToString() },
                     { "iat", ToUnixTime(now).ToString() }
                 };
             string token = JWT.Encode(payload, key, JwsAlgorithm.HS256);
@@ -1638,12 +1632,12 @@ namespace API5net
                     C_DataManagerCentral = new WcfDataLayer.DataManagerWcfNS();
                     C_DataManagerCentral.SetConnectionString(DBConnectionString);
 
-                    long valuesearch1;
-                    bool valuesearch_1 = long.TryParse(customer.Right(customer.Length - 2), out valuesearch1);
-                    bool valuesearch_2 = long.TryParse(customer, out valuesearch1);
+                    long number;
+                    bool isCountryAndNumber = long.TryParse(customer.Right(customer.Length - 2), out number);
+                    bool isNumber = long.TryParse(customer, out number);
 
 
-                    if (customer.IndexOf("[") < 0 && !valuesearch_2)
+                    if (customer.IndexOf("[") < 0 && !isNumber)
                     {
                         find = true;
                         log.Debug("B2B customer by name ");
@@ -1652,7 +1646,7 @@ namespace API5net
                         log.Debug("customer by name OK ");
                     }
 
-                    if ((customer.Length > 2 && customer.Substring(2, 1) != "0" && customer.Substring(0, 2).ToUpper() == CountryShop.ToUpper()) && valuesearch_1)
+                    if ((customer.Length > 2 && customer.Substring(2, 1) != "0" && customer.Substring(0, 2).ToUpper() == CountryShop.ToUpper()) && isCountryAndNumber)
                     {
                         log.Debug("B2B customer by card ");
                         cus = C_DataManagerCentral.GetCustomerB2BByCardNumberAllStateForAPI("/" + customer, Int32.Parse(Idshop), true);
@@ -1826,16 +1820,16 @@ namespace API5net
                         if (Int32.Parse(customerb2b) > 0)
                         {
                             log.Debug("Tag B2B ");
-                            WcfDataLayer.p_WSB2B_GetTagB2BResult W = C_DataManagerCentral.GetTag(tag, Int32.Parse(customerb2b));
+                            WcfDataLayer.p_WSB2B_GetTagB2BResult tagB2B = C_DataManagerCentral.GetTag(tag, Int32.Parse(customerb2b));
 
-                            if (W != null)
+                            if (tagB2B != null)
                             {
                                 _tag = new _5netEntitiesAPI5net.tag();
-                                _tag.comment = W.Comment;
-                                _tag.idarticle = W.idarticle;
-                                _tag.idbrand = W.idbrand;
-                                _tag.idcolor = W.idcolor;
-                                _tag.idsize = W.idsize;
+                                _tag.comment = tagB2B.Comment;
+                                _tag.idarticle = tagB2B.idarticle;
+                                _tag.idbrand = tagB2B.idbrand;
+                                _tag.idcolor = tagB2B.idcolor;
+                                _tag.idsize = tagB2B.idsize;
 
 
 
